@@ -183,7 +183,7 @@ public class Brimenix_PlayerAction : MonoBehaviour
             {
                 // Each sound is the one for the form being entered, chosen before playerMode
                 // flips.
-                SingletonMonoBehaviour<SoundManager>.Instance.PlaySe("ヒト化SE");
+                SingletonMonoBehaviour<SoundManager>.Instance.PlaySe("スライム化SE");
                 // 人間からスライムに変化
                 playerMode = PlayerMode.Slime;
                 // 摩擦を消す
@@ -191,7 +191,7 @@ public class Brimenix_PlayerAction : MonoBehaviour
             }
             else
             {
-                SingletonMonoBehaviour<SoundManager>.Instance.PlaySe("スライム化SE");
+                SingletonMonoBehaviour<SoundManager>.Instance.PlaySe("ヒト化SE");
                 // スライムから人間に変化
                 playerMode = PlayerMode.Human;
                 // 摩擦をつける

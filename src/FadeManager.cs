@@ -623,9 +623,9 @@ public class FadeManager : SingletonMonoBehaviour<FadeManager>
     {
         if(speed == 0)
         {
-            // This path returns without calling DeleteFadeObject, so fadeObject stays set and
-            // later Out calls are refused.
+            // Like the timed path, the overlay is deleted so later Out calls are accepted.
             fadeImage.material.SetFloat("_Alpha", 0);
+            DeleteFadeObject();
             fadeNow = false;
             yield break;
         }

@@ -30,12 +30,13 @@ public class Potato_Log : MonoBehaviour
     }
 
     // 丸太と当たったとき
-    void OnCollider2D(Collision2D collision)
+    void OnCollisionEnter2D(Collision2D collision)
     {
         // ぶつかった相手がプレイヤーかつ丸太の速度が２以上
         if (collision.gameObject.tag == "Player" && Mathf.Abs(rigLog.velocity.x) + Mathf.Abs(rigLog.velocity.y) >= 2)
         {
             // 死亡
+            pAction = collision.gameObject.GetComponent<Brimenix_PlayerAction>();
             pAction.OnDead();
         }
     }

@@ -106,9 +106,9 @@ public class Rennetro_DropDown : Rennetro_GimmickBase
         transform.position = oldpos;
         On();
         downCoroutine = null;
-        // On has already set flg; elapsed is then loaded with downInterval, not downiIntelvalMax.
+        // On has already set flg; elapsed is then loaded with downiIntelvalMax.
         flg = true;
-        elapsed = downInterval;
+        elapsed = downiIntelvalMax;
     }
 
     private void FixedUpdate()

@@ -242,9 +242,9 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
             Debug.LogError("指定したSE[" + name + "]は存在しません");
             return;
         }
-        // The per-call volume scale is individual × SE × master. Because seAudioSource.volume
-        // already holds SE × master, the effective loudness is scaled by SE × master twice.
-        seAudioSource.PlayOneShot(seDic[name].clip, (seDic[name].volume) * (soundSetting.SeVolume * soundSetting.MasterVolume));
+        // The per-call volume scale is the clip's own volume; seAudioSource.volume already holds
+        // SE × master.
+        seAudioSource.PlayOneShot(seDic[name].clip, seDic[name].volume);
     }
 
     /// <summary>

@@ -12,10 +12,8 @@ public class TItleLogoAction : MonoBehaviour
 
     private void Update()
     {
-        // The factor swings between 0 and 1. The scale formula uses endScale - 1 rather than
-        // endScale - startScale, so it matches the labels only when startScale is 1: with the
-        // defaults, scale runs from 1 to 2.
+        // The factor swings between 0 and 1, so the scale runs from startScale to endScale.
         float angle = 0.5f + Mathf.Sin(Time.time * speed) * 0.5f;
-        this.transform.localScale = new Vector3(startScale + (angle * (endScale - 1)), startScale + (angle * (endScale - 1)), 1);
+        this.transform.localScale = new Vector3(startScale + (angle * (endScale - startScale)), startScale + (angle * (endScale - startScale)), 1);
     }
 }
