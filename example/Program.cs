@@ -57,7 +57,7 @@ public static class Host
         switch (words[0])
         {
             case "hold": Hold(words.Skip(1).Take(words.Count - 2), n); break;
-            case "press": Hold(words.Skip(1), 1); break;
+            case "press": Hold(words.Skip(1), 1); Run(1); break;
             case "wait": Run(n); break;
             case "click":
                 var button = Find(words[1])?.GetComponent<Button>();

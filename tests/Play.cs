@@ -58,6 +58,14 @@ public sealed class Play : IDisposable
         throw new ArgumentException(name);
     }
 
+    public static void Set(object target, string name, object value)
+    {
+        for (var t = target.GetType(); t != null; t = t.BaseType)
+            if (t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f)
+            { f.SetValue(target, value); return; }
+        throw new ArgumentException(name);
+    }
+
     public static int Count(string text, string part) => Regex.Matches(text, Regex.Escape(part)).Count;
 
     public void Dispose()
