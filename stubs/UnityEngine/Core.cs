@@ -509,6 +509,7 @@ namespace UnityEngine
                 var copy = (Component)c.CloneRaw();
                 copy.gameObject = go;
                 if (copy is MonoBehaviour mb) { mb.awoken = false; mb.started = false; }
+                if (copy is Collider2D col) col.NewPhysicsId();
                 go.components.Add(copy);
                 map[c] = copy;
             }

@@ -47,7 +47,10 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         static int s_nextId;
-        internal readonly int physicsId = ++s_nextId;
+        internal int physicsId = ++s_nextId;
+
+        /// <summary>A copy made by Instantiate is a collider of its own, not the original's twin.</summary>
+        internal void NewPhysicsId() => physicsId = ++s_nextId;
 
         public bool isTrigger;
         public Vector2 offset;
