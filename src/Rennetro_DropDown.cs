@@ -31,6 +31,7 @@ public class Rennetro_DropDown : Rennetro_GimmickBase
         if (flg)
             return;
         flg = true;
+        elapsed = downiIntelvalMax;
         // Scaling by mass makes downSpeed a velocity change regardless of the rock's mass.
         myRB2.AddForce(transform.TransformDirection(Vector2.down) * downSpeed * myRB2.mass, ForceMode2D.Impulse);
     }

@@ -50,6 +50,8 @@ public class StageTests
         Assert.Contains(fired, f => f.v);
         Assert.True(Play.Field<bool>(lift, "moveFlg"));
         Assert.InRange(play.Pos("Switch").y, -0.201f, -0.199f);
+        play.Frames(10);
+        Assert.True(play.Pos("PitRock").y < 4);
     }
 
     [Fact]
