@@ -17,8 +17,13 @@ public static class Scenes
     {
         Engine.RegisterScene("Mellazo_TitleScene", Title);
         Engine.RegisterScene("Mellazo_StageSelectScene", StageSelect);
-        Engine.RegisterScene("Stage1", Stage1);
-        Engine.RegisterScene("Stage2", Stage2);
+        // One scene per StageInfo entry; they take the two stage layouts in turn.
+        var stages = Resources.Load<StageInfoScriptableObject>("StageInfo").Info;
+        for (int i = 0; i < stages.Length; i++)
+        {
+            int stageNo = i + 1;
+            Engine.RegisterScene(stages[i].sceneName, () => { if (stageNo % 2 == 1) Stage1(stageNo); else Stage2(stageNo); });
+        }
     }
 
     #region building blocks
@@ -249,14 +254,14 @@ public static class Scenes
     }
 
     /// <summary>Slip floors, an enemy patrolling between cliffs, a deadly drop, the goal behind the start.</summary>
-    static void Stage1()
+    static void Stage1(int stageNo)
     {
         StageCommon(0, 0.8f);
         Block("Ground", -8, 32, 0);
         Block("LowGround", 32, 42, -5);
         var slip = Block("SlipFloor", 4, 8, 2, 0.2f, "Slip");
         Add<Brimenix_SlipFloorAction>(slip);
-        Goal(-6, 0, 1);
+        Goal(-6, 0, stageNo);
 
         foreach (var x in new[] { 14f, 26f }) Box(Obj("Cliff", x, 1.5f, tag: "Cliff"), 0.5f, 3, true);
         var enemy = Obj("Enemy", 20, 2.4f, tag: "Enemy", layer: 9);
@@ -285,7 +290,7 @@ public static class Scenes
     }
 
     /// <summary>A switch that starts a lift and drops a rock into a pit, a falling rock, a rolling log, the goal past the pit.</summary>
-    static void Stage2()
+    static void Stage2(int stageNo)
     {
         StageCommon(0, 0.8f);
         Block("Ground", -8, 33, 0);
@@ -317,7 +322,7 @@ public static class Scenes
         var trigger = Obj("LogTrigger", 24, 1.5f);
         Add<Potato_LogTrigger>(trigger, "lTrigger", trigger, "lTCol", Box(trigger, 1, 3, true), "logGimmick", log, "logSpawnPoint", new Vector2(30, 1));
 
-        Goal(40, 0, 2);
+        Goal(40, 0, stageNo);
         Show();
     }
 }

@@ -196,8 +196,7 @@ public class StageTests
             play.Do("wait 120");
             Assert.Equal("Mellazo_StageSelectScene", play.Scene);
             var cards = Engine.Live().Select(g => g.GetComponent<SelStageAction>()).Where(c => c != null).ToList();
-            Assert.Equal(2, cards.Count);
-            Assert.All(cards, c => Assert.False(c.IsLocked));
+            Assert.Equal(new[] { false, false, true, true, true }, cards.Select(c => c.IsLocked));
             Assert.Null(play.Obj("FadeObj"));
         }
         using (var again = new Play(dir))
@@ -214,9 +213,8 @@ public class StageTests
         Assert.Equal("Mellazo_StageSelectScene", play.Scene);
         Assert.Equal(before, File.ReadAllText(file));
 
-        play.Stage(2);
-        Put(play, 38);
-        play.Do("hold D 20");
+        play.Stage(5);
+        play.Do("hold A 60");
         Assert.Contains("[Audio] Play タイトルBGM", play.Out);
         play.Do("wait 120");
         Assert.Equal("Mellazo_StageSelectScene", play.Scene);
