@@ -181,7 +181,8 @@ namespace UnityEngine
         /// <summary>One slab of the ray/box test; false when the ray misses this slab entirely.</summary>
         static bool Slab(float o, float d, float lo, float hi, int axis, ref float tIn, ref float tOut, ref int inAxis)
         {
-            if (Mathf.Abs(d) < 1e-9f) return o >= lo && o <= hi;
+            // A ray running along a face, as beside a wall that a body was pushed flush against, only grazes it.
+            if (Mathf.Abs(d) < 1e-9f) return o > lo + Tolerance && o < hi - Tolerance;
             float t1 = (lo - o) / d, t2 = (hi - o) / d;
             if (t1 > t2) { float s = t1; t1 = t2; t2 = s; }
             if (t1 > tIn) { tIn = t1; inAxis = axis; }
