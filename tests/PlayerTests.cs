@@ -151,6 +151,8 @@ public class PlayerTests
         Assert.Equal(2.8f, Y(play), 2);
         play.Do("hold S 5", "wait 40");
         Assert.Equal(0.8f, Y(play), 2);
+        play.Do("wait 10");
+        Assert.False(floor.isTrigger);
     }
 
     [Fact]
