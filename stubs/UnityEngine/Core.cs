@@ -90,8 +90,6 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -296,7 +294,6 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) => Down("key:" + key);
         public static bool GetMouseButton(int button) => held.Contains("mouse:" + button);
         public static bool GetMouseButtonDown(int button) => Down("mouse:" + button);
-        public static bool GetButton(string name) => held.Contains("button:" + name);
         public static bool GetButtonDown(string name) => Down("button:" + name);
         public static float GetAxis(string name) => axes.TryGetValue(name, out var v) ? v : 0;
         static bool Down(string id) => held.Contains(id) && !last.Contains(id);

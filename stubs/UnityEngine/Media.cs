@@ -28,7 +28,6 @@ namespace UnityEngine
             floats = new Dictionary<string, float>(source.floats);
         }
         public void SetColor(string property, Color color) => colors[property] = color;
-        public Color GetColor(string property) => colors.TryGetValue(property, out var c) ? c : default;
         public void SetFloat(string property, float value) => floats[property] = value;
         public float GetFloat(string property) => floats.TryGetValue(property, out var f) ? f : 0;
     }
@@ -80,7 +79,6 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         public float normalizedTime { get; internal set; }
-        public int shortNameHash { get; internal set; }
     }
 
     public class Animator : Behaviour
@@ -100,11 +98,10 @@ namespace UnityEngine
         }
         public void SetBool(string name, bool value) => parameters[name] = value;
         public void SetFloat(string name, float value) => parameters[name] = value;
-        public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;
         public float GetFloat(string name) => parameters.TryGetValue(name, out var v) && v is float f ? f : 0;
 
         public void Play(int stateNameHash, int layer, float normalizedTime) =>
-            state = new AnimatorStateInfo { shortNameHash = stateNameHash, normalizedTime = normalizedTime };
+            state = new AnimatorStateInfo { normalizedTime = normalizedTime };
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => state;
 
