@@ -16,13 +16,11 @@ namespace UnityEngine
         const int MaxDepth = 10;
         static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
 
-        public static string ToJson(object obj) => ToJson(obj, false);
-
-        public static string ToJson(object obj, bool prettyPrint)
+        public static string ToJson(object obj)
         {
             if (obj is null) return "";
             var sb = new StringBuilder();
-            WriteObject(sb, obj, prettyPrint, 0);
+            WriteObject(sb, obj, 0);
             return sb.ToString();
         }
 
@@ -75,12 +73,7 @@ namespace UnityEngine
 
         static Type ElementType(Type t) => t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
 
-        static void NewLine(StringBuilder sb, bool pretty, int depth)
-        {
-            if (pretty) sb.Append('\n').Append(' ', depth * 4);
-        }
-
-        static void WriteObject(StringBuilder sb, object obj, bool pretty, int depth)
+        static void WriteObject(StringBuilder sb, object obj, int depth)
         {
             sb.Append('{');
             bool first = true;
@@ -88,26 +81,20 @@ namespace UnityEngine
             {
                 if (!first) sb.Append(',');
                 first = false;
-                NewLine(sb, pretty, depth + 1);
                 WriteString(sb, f.Name);
-                sb.Append(pretty ? ": " : ":");
-                WriteValue(sb, f.GetValue(obj), f.FieldType, pretty, depth + 1);
+                sb.Append(':');
+                WriteValue(sb, f.GetValue(obj), f.FieldType, depth + 1);
             }
-            if (!first) NewLine(sb, pretty, depth);
             sb.Append('}');
         }
 
-        static void WriteValue(StringBuilder sb, object value, Type type, bool pretty, int depth)
+        static void WriteValue(StringBuilder sb, object value, Type type, int depth)
         {
             if (type == typeof(string)) WriteString(sb, (string)value ?? "");
             else if (type == typeof(bool)) sb.Append((bool)value ? "true" : "false");
             else if (type.IsEnum) sb.Append(Convert.ToInt64(value, Inv).ToString(Inv));
-            else if (type == typeof(float) || type == typeof(double))
-            {
-                double d = Convert.ToDouble(value, Inv);
-                string text = type == typeof(float) ? ((float)value).ToString("R", Inv) : d.ToString("R", Inv);
-                if (double.IsNaN(d) || double.IsInfinity(d)) WriteString(sb, text); else sb.Append(text);
-            }
+            else if (type == typeof(float)) sb.Append(((float)value).ToString("R", Inv));
+            else if (type == typeof(double)) sb.Append(((double)value).ToString("R", Inv));
             else if (IsNumber(type)) sb.Append(Convert.ToString(value, Inv));
             else if (IsUnityObject(type))
             {
@@ -123,14 +110,12 @@ namespace UnityEngine
                     foreach (var item in list)
                     {
                         if (count++ > 0) sb.Append(',');
-                        NewLine(sb, pretty, depth + 1);
-                        WriteValue(sb, item, elementType, pretty, depth + 1);
+                        WriteValue(sb, item, elementType, depth + 1);
                     }
-                if (count > 0) NewLine(sb, pretty, depth);
                 sb.Append(']');
             }
             else if (depth > MaxDepth) sb.Append("null");
-            else WriteObject(sb, value ?? Activator.CreateInstance(type, true), pretty, depth);
+            else WriteObject(sb, value ?? Activator.CreateInstance(type, true), depth);
         }
 
         static void WriteString(StringBuilder sb, string s)
@@ -169,8 +154,8 @@ namespace UnityEngine
                 return e.ValueKind == JsonValueKind.True || (e.ValueKind == JsonValueKind.Number && e.GetDouble() != 0);
             if (type.IsEnum || IsNumber(type))
             {
-                if (e.ValueKind != JsonValueKind.Number && e.ValueKind != JsonValueKind.String) return existing;
-                string text = e.ValueKind == JsonValueKind.String ? e.GetString() : e.GetRawText();
+                if (e.ValueKind != JsonValueKind.Number) return existing;
+                string text = e.GetRawText();
                 if (type == typeof(float)) return float.Parse(text, NumberStyles.Float, Inv);
                 if (type == typeof(double)) return double.Parse(text, NumberStyles.Float, Inv);
                 if (type.IsEnum) return Enum.ToObject(type, (long)decimal.Parse(text, NumberStyles.Float, Inv));
