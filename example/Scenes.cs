@@ -140,20 +140,22 @@ public static class Scenes
 
     static SceneNameScriptableObject SceneName() => ScriptableObject.CreateInstance<SceneNameScriptableObject>();
 
-    /// <summary>What every scene has: the fade manager (kept across loads) and the system control.</summary>
-    static void Common(bool scrollAuto)
+    /// <summary>What every scene has: the fade manager (kept across loads), the system control, the camera; gives the camera.</summary>
+    static GameObject Common(bool scrollAuto)
     {
         var fade = Add<FadeManager>(Obj("FadeManager"), "isDontDestroy", true, "transitionMat", Named<Material>("Transition"));
         Set(fade,
             "fadeAnims", Structs(typeof(FadeManager), "FadeAnimImgStatus", new object[] { "name", "Fade", "anim", new RuntimeAnimatorController("Fade", 1, "FadeSpeed") }),
             "transition", Structs(typeof(FadeManager), "TransitionStatus", new object[] { "name", "Fade", "sprite", Named<Sprite>("Fade"), "reverse", false }));
         Add<SystemCtrl>(Obj("SystemCtrl"));
-        Add<Camera>(Obj("Main Camera", tag: "MainCamera"));
+        var camera = Obj("Main Camera", tag: "MainCamera");
+        Add<Camera>(camera);
         var background = Obj("BackGround");
         var material = Named<Material>("Scroll");
         material.mainTexture = Named<Texture>("BackGround");
         Add<SpriteRenderer>(background, "sprite", Named<Sprite>("BackGround"), "sharedMaterial", material);
         Add<UVScrollAction>(background, "auto", scrollAuto, "speed", 0.05f);
+        return camera;
     }
 
     #endregion
@@ -216,7 +218,7 @@ public static class Scenes
     /// <summary>What every stage has: player, following camera, BGM, pause menu.</summary>
     static GameObject StageCommon(float x, float y)
     {
-        Common(false);
+        var camera = Common(false);
         var events = Add<EventSystem>(Obj("EventSystem"));
         Add<Rennetro_BGM>(Obj("BGM"));
 
@@ -231,7 +233,6 @@ public static class Scenes
         var mode = Add<Text>(Obj("ModeText", 0, 1.2f, player.transform));
         Add<Brimenix_PlayerAction>(player, "playerInfo", info, "obj_ToeEmpty", toe, "txt_Mode", mode);
 
-        var camera = GameObject.FindGameObjectWithTag("MainCamera") ?? made.First(g => g.tag == "MainCamera");
         Add<Brimenix_CameraAction>(camera, "obj_Player", player, "cameraPosZ", -10f, "mouseSensitivity", 10f, "controllerSensitivity", 10f);
 
         var canvas = UiCanvas("MenuCanvas");
