@@ -98,6 +98,7 @@ public class Mellazo_TitleManager : MonoBehaviour
         settingCanvas.SetActive(openSettings);
 
         // ターゲットを一番上のスライダー
+        selVolume = 0;
         eventSystem.SetSelectedGameObject(settingUIs.sliderMaster.gameObject);
     }
 

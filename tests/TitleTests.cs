@@ -79,6 +79,8 @@ public class TitleTests
             Assert.Contains("決定SE", play.Out);
             Assert.Null(play.Obj("SettingCanvas"));
             Assert.True(File.Exists(Path.Combine(dir, "SaveData.json")));
+            play.Do("press Submit", "wait 3");
+            Assert.Equal("SliderMaster", Selected(play));
         }
         using (var again = new Play(dir))
         {
