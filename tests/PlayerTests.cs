@@ -67,9 +67,9 @@ public class PlayerTests
     public void P2_SpaceWAndBtnAJumpFromTheGroundWithJumpAndLandingSounds()
     {
         using var play = Stage1();
-        foreach (var input in new[] { "Space", "W", "BtnA" })
+        foreach (var presses in new[] { new[] { "press Space" }, new[] { "press W" }, new[] { "press BtnA" }, new[] { "press Space", "press Space" } })
         {
-            play.Do("press " + input);
+            play.Do(presses); // the last: a double tap on the ground, still one jump
             float top = 0;
             for (int i = 0; i < 90; i++) { play.Frames(1); top = Mathf.Max(top, Y(play)); }
             var said = play.Take();

@@ -57,6 +57,7 @@ namespace UnityEngine
     /// <summary>
     /// Stands in for the controller asset: the clip's length, the float parameter that sets its
     /// speed, and animation events (a trigger, a delay, the method then sent to the object).
+    /// A trigger set again restarts its state: the events still pending from the earlier play are dropped.
     /// </summary>
     public class RuntimeAnimatorController : Object
     {
@@ -84,7 +85,7 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         Dictionary<string, object> parameters = new Dictionary<string, object>();
-        List<(float at, string method)> pending = new List<(float, string)>();
+        List<(float at, string trigger, string method)> pending = new List<(float, string, string)>();
         AnimatorStateInfo state;
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
@@ -93,8 +94,9 @@ namespace UnityEngine
         {
             parameters[name] = true;
             if (runtimeAnimatorController == null) return;
+            pending.RemoveAll(p => p.trigger == name);
             foreach (var e in runtimeAnimatorController.events)
-                if (e.trigger == name) pending.Add((Time.time + e.delay, e.method));
+                if (e.trigger == name) pending.Add((Time.time + e.delay, name, e.method));
         }
         public void SetBool(string name, bool value) => parameters[name] = value;
         public void SetFloat(string name, float value) => parameters[name] = value;
