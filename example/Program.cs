@@ -82,6 +82,7 @@ public static class Host
         var inv = CultureInfo.InvariantCulture;
         var s = new System.Text.StringBuilder();
         s.AppendLine(string.Format(inv, "scene {0}, time {1:0.00} s{2}", SceneManager.GetActiveScene().name, Time.time, Time.timeScale == 0 ? ", paused" : ""));
+        s.AppendLine(string.Format(inv, "window {0}x{1} {2}, cursor {3}", Screen.width, Screen.height, Screen.fullScreen ? "full screen" : "windowed", Cursor.visible ? "shown" : "hidden"));
         foreach (var go in Engine.Live().Where(g => g.activeInHierarchy))
         {
             var parts = new List<string>();
@@ -94,9 +95,10 @@ public static class Host
                           (image.material != null ? string.Format(inv, " cover {0:0.00}", image.material.GetFloat("_Alpha")) : ""));
             if (go.GetComponent<Slider>() is Slider slider) parts.Add(string.Format(inv, "slider {0:0.00}", slider.value));
             if (go.GetComponent<SpriteRenderer>() is SpriteRenderer sr)
-                parts.Add((sr.enabled ? "shows " : "hidden ") + (sr.sprite?.name ?? "-") + (sr.flipX ? " facing right" : ""));
+                parts.Add((sr.enabled ? "shows " : "hidden ") + (sr.sprite?.name ?? "-") + (sr.flipX ? " facing right" : "") +
+                          (sr.sharedMaterial?.mainTexture != null ? " offset " + sr.material.mainTextureOffset : ""));
             if (go.GetComponent<EventSystem>() is EventSystem es) parts.Add("selected " + (es.currentSelectedGameObject?.name ?? "-"));
-            if (go.GetComponent<Animator>() is Animator anim && go.GetComponent<SpriteRenderer>() is null)
+            if (go.GetComponent<Animator>() is Animator anim && (go.GetComponent<SpriteRenderer>() is null || go.GetComponent<Canvas>() != null))
                 parts.Add(string.Format(inv, "fade {0:0.00}", anim.GetCurrentAnimatorStateInfo(0).normalizedTime));
             foreach (var a in go.GetComponents<AudioSource>().Where(a => a.loop && a.isPlaying))
                 parts.Add(string.Format(inv, "BGM {0} {1:0.00}", a.clip.name, a.volume));
