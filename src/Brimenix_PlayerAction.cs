@@ -797,7 +797,7 @@ public class Brimenix_PlayerAction : MonoBehaviour
             q = toeRay.collider.gameObject.transform.rotation;
 
             // 触れているオブジェクトの角度が最大傾斜より小さい時
-            if (Mathf.Abs(q.eulerAngles.z) < playerInfo.maxInclination)
+            if (Mathf.Abs(Mathf.DeltaAngle(0, q.eulerAngles.z)) < playerInfo.maxInclination)
             {
                 // RayへYの値を現在のYに固定する
                 q.y = transform.rotation.y;

@@ -50,6 +50,18 @@ public class PlayerTests
     }
 
     [Fact]
+    public void P1_TheToeRayTiltsThePlayerToASlopeTurnedBelowZero()
+    {
+        using var play = Stage1();
+        var slope = new GameObject("Slope");
+        slope.AddComponent<BoxCollider2D>().size = new Vector2(1, 0.5f);
+        slope.transform.position = new Vector3(1.2f, 0.25f, 0);
+        slope.transform.rotation = Quaternion.Euler(0, 0, -10);
+        play.Do("hold D 2");
+        Assert.Equal(350f, play.Obj("Player").transform.rotation.eulerAngles.z, 1);
+    }
+
+    [Fact]
     public void P1_StickBelowDeadZoneDoesNotMoveAndAPartialPushMovesInProportion()
     {
         using var play = Stage1();
