@@ -138,6 +138,8 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
             return;
         }
 
+        // A fade still running from an earlier call would go on setting the volume, so it stops.
+        StopAllCoroutines();
         // A fade time of zero sets the full volume at once. Otherwise the fade coroutine ramps the
         // volume up from 0 while the clip is already playing.
         if (fadetime == 0) bgmAudioSource.volume = bgmDic[name].volume * (soundSetting.BgmVolume * soundSetting.MasterVolume);

@@ -96,6 +96,15 @@ public class ManagerTests
         play.Frames(30);
         Assert.False(bgm.isPlaying);
         Assert.Contains("Stop プレイBGM", play.Out);
+
+        // A BGM started while a fade-out still runs keeps playing at its full volume.
+        sound.PlayBgm("プレイBGM");
+        sound.StopBgm(0.5f);
+        play.Frames(10);
+        sound.PlayBgm("タイトルBGM");
+        play.Frames(30);
+        Assert.True(bgm.isPlaying);
+        Assert.Equal(0.25f, bgm.volume, 2);
     }
 
     [Fact]

@@ -176,6 +176,8 @@ namespace UnityEngine
         {
             foreach (var c in Engine.coroutines) if (c.routine == routine) c.done = true;
         }
+
+        public void StopAllCoroutines() { foreach (var c in Engine.coroutines) if (c.owner == this) c.done = true; }
     }
 
     public class ScriptableObject : Object
