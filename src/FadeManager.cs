@@ -532,9 +532,9 @@ public class FadeManager : SingletonMonoBehaviour<FadeManager>
     IEnumerator AnimFadeout(float animspeed)
     {
         fadeAnim.SetFloat("FadeSpeed", animspeed);
-        // Plays from normalized time 0; FadeSpeed is assumed to drive the state speed in the
-        // controller.
-        fadeAnim.Play(Animator.StringToHash("Fade"), 0, 0);
+        // Plays from normalized time 0 (1 for a speed of 0, which covers at once); FadeSpeed is
+        // assumed to drive the state speed in the controller.
+        fadeAnim.Play(Animator.StringToHash("Fade"), 0, animspeed == 0 ? 1 : 0);
         while (true)
         {
             // Normalized time reaches 1 after one full play, so a speed of 2 finishes in half the
@@ -554,12 +554,12 @@ public class FadeManager : SingletonMonoBehaviour<FadeManager>
     /// </summary>
     IEnumerator AnimFadein(float animspeed)
     {
-        // A negative speed plays the clip backward from its end (time 1) toward 0.
+        // A negative speed plays the clip backward from its end (time 1) toward 0; a speed of 0
+        // starts at 0, so it ends at once, as the other fade kinds do.
         fadeAnim.SetFloat("FadeSpeed", animspeed * -1f);
-        fadeAnim.Play(Animator.StringToHash("Fade"), 0, 1);
+        fadeAnim.Play(Animator.StringToHash("Fade"), 0, animspeed == 0 ? 0 : 1);
         while (true)
         {
-            // A speed of 0 never reaches this condition, leaving fadeNow set indefinitely.
             if (fadeAnim.GetCurrentAnimatorStateInfo(0).normalizedTime <= 0f)
             {
                 DeleteFadeObject();
