@@ -28,8 +28,8 @@ public class FadeManager : SingletonMonoBehaviour<FadeManager>
     }
 
     /// <summary>
-    /// When false, this manager dies with its scene, and any coroutine it owns stops, even though
-    /// the overlay object itself survives scene loads.
+    /// When false, this manager dies with its scene; a scene-change fade keeps it through the load
+    /// and then hands it to the new scene, so the fade-in still removes the overlay.
     /// </summary>
     [SerializeField, Header("DontDestroyObjectフラグ")]
     bool isDontDestroy = false;
@@ -517,6 +517,7 @@ public class FadeManager : SingletonMonoBehaviour<FadeManager>
         yield return StartCoroutine(NolmalFadeOut(fadetime));
 
         //シーン切替え
+        DontDestroyOnLoad(gameObject);
         SceneManager.LoadScene(scene);
         // Each inner coroutine clears fadeNow when it finishes, so it is set again to keep the
         // manager busy across the load and fade-in.
@@ -524,6 +525,7 @@ public class FadeManager : SingletonMonoBehaviour<FadeManager>
 
         //フェードイン
         yield return StartCoroutine(NolmalFadeIn(fadetime));
+        if (!isDontDestroy) SceneManager.MoveGameObjectToScene(gameObject, SceneManager.GetActiveScene());
     }
 
     /// <summary>
@@ -578,10 +580,12 @@ public class FadeManager : SingletonMonoBehaviour<FadeManager>
         yield return StartCoroutine(AnimFadeout(animspeed));
 
         //シーン切替え
+        DontDestroyOnLoad(gameObject);
         SceneManager.LoadScene(scene);
         fadeNow = true;
         
         yield return StartCoroutine(AnimFadein(animspeed));
+        if (!isDontDestroy) SceneManager.MoveGameObjectToScene(gameObject, SceneManager.GetActiveScene());
     }
 
     IEnumerator TransitionFadeout(float speed)
@@ -669,11 +673,13 @@ public class FadeManager : SingletonMonoBehaviour<FadeManager>
         yield return StartCoroutine(TransitionFadeout(speed));
 
         //シーン切替え
+        DontDestroyOnLoad(gameObject);
         SceneManager.LoadScene(scene);
         fadeNow = true;
 
         //フェードイン
         yield return StartCoroutine(TransitionFadein(speed));
+        if (!isDontDestroy) SceneManager.MoveGameObjectToScene(gameObject, SceneManager.GetActiveScene());
 
     }
 }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -42,6 +43,15 @@ public class ManagerTests
         play.Frames(20);
         Assert.Null(play.Obj("FadeObj"));
         Assert.DoesNotContain("[Error]", play.Out);
+
+        // A manager that is not kept across loads still uncovers the next scene.
+        Play.Set(fade, "isDontDestroy", false);
+        SceneManager.MoveGameObjectToScene(fade.gameObject, SceneManager.GetActiveScene());
+        fade.TransitionChangeScene("Fade", Color.black, 0.2f, "Mellazo_StageSelectScene");
+        play.Frames(30);
+        Assert.Equal("Mellazo_StageSelectScene", play.Scene);
+        Assert.Null(play.Obj("FadeObj"));
+        Assert.False(FadeManager.Instance.FadeNow);
     }
 
     [Fact]
