@@ -75,13 +75,13 @@ public class StageSelectManager : MonoBehaviour
             // At the screen centre a card has scale 0.9 and y 100, and both fall off linearly to
             // 0.6 and y 0 at 60% of the width. Text fades within 25%. With width 1000 and a card
             // 300 px off centre: scale 0.75, y 50, text alpha 0.
-            float f1 = Camera.main.pixelWidth * 0.6f;
-            float f2 = Camera.main.pixelWidth * 0.25f;
-            float rate = 1 - Mathf.Clamp(Mathf.Abs(Camera.main.pixelWidth / 2 - rtSelStages[i].position.x), 0, f1) / f1;
-            float rate2 = 1 - Mathf.Clamp(Mathf.Abs(Camera.main.pixelWidth / 2 - rtSelStages[i].position.x), 0, f2) / f2;
+            float scaleRange = Camera.main.pixelWidth * 0.6f;
+            float textRange = Camera.main.pixelWidth * 0.25f;
+            float rate = 1 - Mathf.Clamp(Mathf.Abs(Camera.main.pixelWidth / 2 - rtSelStages[i].position.x), 0, scaleRange) / scaleRange;
+            float textRate = 1 - Mathf.Clamp(Mathf.Abs(Camera.main.pixelWidth / 2 - rtSelStages[i].position.x), 0, textRange) / textRange;
             rtSelStages[i].localScale = new Vector3(0.6f + 0.3f * rate, 0.6f + 0.3f * rate, 1);
             rtSelStages[i].localPosition = new Vector3(rtSelStages[i].localPosition.x, 100 * rate, rtSelStages[i].localPosition.z);
-            selStageActions[i].SetTextAlpha(rate2);
+            selStageActions[i].SetTextAlpha(textRate);
         }
 
         if (Input.GetButtonDown("BtnA") || Input.GetKeyDown(KeyCode.Return))
