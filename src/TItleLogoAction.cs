@@ -13,7 +13,7 @@ public class TItleLogoAction : MonoBehaviour
     private void Update()
     {
         // The factor swings between 0 and 1, so the scale runs from startScale to endScale.
-        float angle = 0.5f + Mathf.Sin(Time.time * speed) * 0.5f;
-        this.transform.localScale = new Vector3(startScale + (angle * (endScale - startScale)), startScale + (angle * (endScale - startScale)), 1);
+        float rate = 0.5f + Mathf.Sin(Time.time * speed) * 0.5f;
+        this.transform.localScale = new Vector3(startScale + (rate * (endScale - startScale)), startScale + (rate * (endScale - startScale)), 1);
     }
 }
