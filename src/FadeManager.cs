@@ -469,16 +469,14 @@ public class FadeManager : SingletonMonoBehaviour<FadeManager>
     /// </summary>
     IEnumerator NolmalFadeIn(float fadetime)
     {
-        bool co = false;
         if (fadetime == 0f)
         {
             // Alpha starts at 1 after a fade-out, so subtracting 1 lands it at 0.
             fadeImage.color -= new Color(0, 0, 0, 1f);
             DeleteFadeObject();
             fadeNow = false;
-            co = true;
             // Yields a bool once as a final step; StartCoroutine treats it as a one-frame wait.
-            yield return co;
+            yield return true;
             yield break;
         }
         float startTime = Time.time;
@@ -486,15 +484,14 @@ public class FadeManager : SingletonMonoBehaviour<FadeManager>
         while (true)
         {
             float elapsedTime = Time.time - startTime;
-            float status = Mathf.Max(0, elapsedTime) / fadetime;
-            fadeImage.color = new Color(fadeImage.color.r, fadeImage.color.g, fadeImage.color.b, 1f - status);
-            if (status >= 1f)
+            float t = Mathf.Max(0, elapsedTime) / fadetime;
+            fadeImage.color = new Color(fadeImage.color.r, fadeImage.color.g, fadeImage.color.b, 1f - t);
+            if (t >= 1f)
             {
 
                 DeleteFadeObject();
 
                 fadeNow = false;
-                co = true;
                 break;
             }
             else
@@ -502,7 +499,7 @@ public class FadeManager : SingletonMonoBehaviour<FadeManager>
                 yield return null;
             }
         }
-        yield return co;
+        yield return true;
     }
 
     /// <summary>
