@@ -514,8 +514,8 @@ public class Brimenix_PlayerAction : MonoBehaviour
             // The grace timer runs even while inputs are being counted; success must be reached
             // before escapeGraceTime.
             elapsed.escape += Time.deltaTime;
-            myRb.velocity = new Vector2(0, 0);
-            dir = new Vector2(0, 0);
+            myRb.velocity = Vector2.zero;
+            dir = Vector2.zero;
             // キーボードだったら
             if (Input.GetKeyDown(KeyCode.D))
             {
